@@ -130,12 +130,15 @@ namespace Everbloom.Tests
         }
 
         [Theory]
-        [InlineData("F8", KeyCode.F9, "F9", "F10")]
-        [InlineData("F9", KeyCode.F8, "F10", "F8")]
-        public void Rebinding_MovesTheOtherKeyOnAClashAndFiresNoHotkeyOnTheBindingPress(string binding, KeyCode pressed, string menu, string toggle)
+        [InlineData(KeyCode.F8, "F10", "F8", KeyCode.F10, "F10", "F9")]
+        [InlineData(KeyCode.F8, "F9", "F8", KeyCode.F9, "F9", "F10")]
+        [InlineData(KeyCode.F7, "F9", "F9", KeyCode.F7, "F8", "F7")]
+        [InlineData(KeyCode.F8, "F9", "F9", KeyCode.F8, "F10", "F8")]
+        public void Rebinding_MovesTheOtherKeyOnAClashAndFiresNoHotkeyOnTheBindingPress(
+            KeyCode menuKey, string toggleKey, string binding, KeyCode pressed, string menu, string toggle)
         {
-            Start();
-            Press(KeyCode.F8);
+            Start("General/MenuKey=" + menuKey, "General/ToggleKey=" + toggleKey);
+            Press(menuKey);
             Click("КЛАВИШИ");
             Click(binding);
 
