@@ -24,7 +24,7 @@ namespace Everbloom.Tests
             Assert.True(distortion.enabled);
             Assert.Equal(1920, PlayerLoop.Draws[0].Target.width);
             Assert.True(strips.Count > 20);
-            Assert.All(strips, s => Assert.InRange(s.Rect.y + s.Rect.height, 0f, 1080f * 0.55f + 0.01f));
+            Assert.All(strips, s => Assert.True(s.Rect.y >= 0f && s.Rect.height > 0f && s.Rect.y + s.Rect.height <= 1080f * 0.55f + 0.01f));
             Assert.Contains(strips, s => s.SourceRect.x != 0f);
             Assert.All(strips, s => Assert.InRange(Math.Abs(s.SourceRect.x), 0f, 0.45f * 0.02f));
             Frames();
