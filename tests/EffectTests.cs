@@ -170,8 +170,8 @@ namespace Everbloom.Tests
 
             Assert.All(PlayerLoop.Draws, d => Assert.Equal(EventType.Repaint, d.Pass));
             Assert.Equal(3, Painted.TakeWhile(d => d.Texture.width == 1).Count());
-            string[] layers = Painted.Select(d => d.Texture.name ?? $"{d.Texture.width}x{d.Texture.height}")
-                .Where((layer, i) => i == 0 || layer != (Painted[i - 1].Texture.name ?? $"{Painted[i - 1].Texture.width}x{Painted[i - 1].Texture.height}")).ToArray();
+            List<string> draws = Painted.Select(d => d.Texture.name ?? $"{d.Texture.width}x{d.Texture.height}").ToList();
+            string[] layers = draws.Where((layer, i) => i == 0 || layer != draws[i - 1]).ToArray();
             Assert.Equal(new[]
             {
                 "1x1", "256x256", "512x256", "256x256", "16x16", "FMF Sandstorm Streak", "1x1", "FMF Underwater Bubble Ring",
