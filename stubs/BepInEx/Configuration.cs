@@ -166,11 +166,14 @@ namespace BepInEx.Configuration
 
         public KeyCode MainKey { get; }
 
+        // A default-constructed shortcut has no modifier array.
+        private KeyCode[] Modifiers => _modifiers ?? new KeyCode[0];
+
         /// <summary>True in the frame the main key went down while every modifier is held.</summary>
-        public bool IsDown() => Input.GetKeyDown(MainKey) && (_modifiers ?? new KeyCode[0]).All(Input.GetKey);
+        public bool IsDown() => Input.GetKeyDown(MainKey) && Modifiers.All(Input.GetKey);
 
         public override string ToString() =>
-            string.Join(" + ", (_modifiers ?? new KeyCode[0]).Concat(new[] { MainKey }).Select(k => k.ToString()));
+            string.Join(" + ", Modifiers.Concat(new[] { MainKey }).Select(k => k.ToString()));
 
         public static KeyboardShortcut Deserialize(string text)
         {
