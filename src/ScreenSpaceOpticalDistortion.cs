@@ -33,6 +33,8 @@ namespace Everbloom
 
         private void OnRenderImage(RenderTexture source, RenderTexture destination)
         {
+            // Blit makes its destination the active target, so the caller's target is kept first.
+            RenderTexture previous = RenderTexture.active;
             // The frame always reaches the destination unchanged first. The band is then drawn
             // over it, so everything above the band stays as rendered.
             Graphics.Blit(source, destination);
@@ -46,19 +48,21 @@ namespace Everbloom
             copy.filterMode = FilterMode.Bilinear;
             Graphics.Blit(source, copy);
 
-            RenderTexture previous = RenderTexture.active;
             RenderTexture.active = destination;
+            // The destination is null when the camera renders to the screen, so the size comes
+            // from the source, which matches it.
+            float width = source.width;
+            float height = source.height;
             GL.PushMatrix();
-            // Pixel coordinates with the origin at the bottom left, so the band starts at y = 0.
-            GL.LoadPixelMatrix();
+            // Pixel coordinates with the origin at the upper left, as DrawTexture's screen rect is.
+            GL.LoadPixelMatrix(0f, width, height, 0f);
 
-            float width = destination.width;
-            float height = destination.height;
             float bandHeight = height * _area;
             float time = Time.unscaledTime * _speed;
             // Higher WaveSize stretches the wavelength, giving broader, slower bends.
             float frequency = 1f / _waveSize;
 
+            // y counts up from the bottom of the frame, as the source rect does.
             for (float y = 0f; y < bandHeight; y += StripHeight)
             {
                 float stripHeight = Mathf.Min(StripHeight, bandHeight - y);
@@ -74,7 +78,7 @@ namespace Everbloom
                 float offset = wave * _strength * MaxShift * fade;
 
                 Graphics.DrawTexture(
-                    new Rect(0f, y, width, stripHeight),
+                    new Rect(0f, height - y - stripHeight, width, stripHeight),
                     copy,
                     new Rect(offset, y / height, 1f, stripHeight / height),
                     0, 0, 0, 0);

@@ -9,9 +9,9 @@ namespace Everbloom.Tests
     /// <summary>J11: ScreenSpaceOpticalDistortion on the main camera, as the plugin runs it.</summary>
     public sealed class OpticalDistortionTests : PluginTest
     {
-        /// <summary>The strips drawn from the copy made at the processing scale (0.4 of 1920x1080).</summary>
+        /// <summary>The strips drawn outside OnGUI from the copy made at the processing scale (0.4 of 1920x1080).</summary>
         private static List<DrawCall> Strips() =>
-            PlayerLoop.Draws.Where(d => d.Target != null && d.Texture.width == 768 && d.Texture.height == 432).ToList();
+            PlayerLoop.Draws.Where(d => d.Pass == null && d.Texture.width == 768 && d.Texture.height == 432).ToList();
 
         [Fact]
         public void Distortion_DisplacesOnlyTheBottomBandOfTheRenderedFrame()
@@ -22,9 +22,15 @@ namespace Everbloom.Tests
             List<DrawCall> strips = Strips();
 
             Assert.True(distortion.enabled);
-            Assert.Equal(1920, PlayerLoop.Draws[0].Target.width);
+            Assert.Null(RenderTexture.active);
+            Assert.Equal((null, 1920f, 1080f), (PlayerLoop.Draws[0].Target, PlayerLoop.Draws[0].Rect.width, PlayerLoop.Draws[0].Rect.height));
             Assert.True(strips.Count > 20);
-            Assert.All(strips, s => Assert.True(s.Rect.y >= 0f && s.Rect.height > 0f && s.Rect.y + s.Rect.height <= 1080f * 0.55f + 0.01f));
+            // Screen rects count from the top: the strips lie in the bottom band and cover it once.
+            Assert.All(strips, s => Assert.True(s.Target is null && s.Rect.y >= 1080f * (1f - 0.55f) - 0.01f && s.Rect.height > 0f && s.Rect.y + s.Rect.height <= 1080f));
+            List<Rect> band = strips.Select(s => s.Rect).OrderBy(r => r.y).ToList();
+            Assert.Equal(1080f * (1f - 0.55f), band[0].y, 0.01f);
+            Assert.All(band.Zip(band.Skip(1)), pair => Assert.Equal(pair.First.y + pair.First.height, pair.Second.y, 0.01f));
+            Assert.Equal(1080f, band[band.Count - 1].y + band[band.Count - 1].height, 0.01f);
             Assert.Contains(strips, s => s.SourceRect.x != 0f);
             Assert.All(strips, s => Assert.InRange(Math.Abs(s.SourceRect.x), 0f, 0.45f * 0.02f));
             Frames();
@@ -32,7 +38,7 @@ namespace Everbloom.Tests
 
             Press(KeyCode.F9);
             Assert.False(distortion.enabled);
-            Assert.DoesNotContain(PlayerLoop.Draws, d => d.Target != null);
+            Assert.DoesNotContain(PlayerLoop.Draws, d => d.Pass == null);
         }
 
         [Fact]

@@ -74,17 +74,26 @@ internal static class Program
 
     private static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
 
-    /// <summary>Prints the last frame's painted draws: each texture with its number of draws, one rect and colour, then the controls.</summary>
+    /// <summary>
+    /// Prints the last frame's painted draws: each texture and target with its number of draws, one
+    /// rect, colour and rotation, the number of distinct rotations and the rect that holds them all;
+    /// then the controls.
+    /// </summary>
     private static void Show()
     {
-        Console.WriteLine($"frame at {Time.unscaledTime:0.000} s, screen {Screen.width}x{Screen.height}");
-        foreach (var group in PlayerLoop.Draws.Where(d => d.Pass == null || d.Pass == EventType.Repaint).GroupBy(d => d.Texture))
+        Console.WriteLine(FormattableString.Invariant($"frame at {Time.unscaledTime:0.000} s, screen {Screen.width}x{Screen.height}"));
+        foreach (var group in PlayerLoop.Draws.Where(d => d.Pass == null || d.Pass == EventType.Repaint).GroupBy(d => (d.Texture, d.Target, d.Pass)))
         {
             DrawCall first = group.First();
-            Texture texture = group.Key;
+            Texture texture = first.Texture;
             string name = string.IsNullOrEmpty(texture?.name) ? $"{texture?.width}x{texture?.height} texture" : texture.name;
-            string target = first.Target == null ? "" : " into a render texture";
-            Console.WriteLine($"  draw {name} x{group.Count()}{target}: {first.Rect} {first.Color}");
+            string target = !(first.Target is null) ? " into a render texture" : first.Pass == null ? " onto the screen" : "";
+            int rotations = group.Select(d => Math.Round(d.Rotation, 1)).Distinct().Count();
+            string turns = rotations > 1 ? $" ({rotations} rotations)" : "";
+            float left = group.Min(d => d.Rect.x), top = group.Min(d => d.Rect.y);
+            var bounds = new Rect(left, top, group.Max(d => d.Rect.x + d.Rect.width) - left, group.Max(d => d.Rect.y + d.Rect.height) - top);
+            string within = group.Count() > 1 ? $", all within {bounds}" : "";
+            Console.WriteLine(FormattableString.Invariant($"  draw {name} x{group.Count()}{target}: {first.Rect} {first.Color} rot {first.Rotation:0.#}{turns}{within}"));
         }
         int slider = 0;
         for (int i = 0; i < PlayerLoop.Controls.Count; i++)

@@ -1,13 +1,14 @@
 // Stand-in for Unity's player loop, for hosts and tests; not part of Unity's API. Each frame
 // advances Time, sets the keys pressed that frame, calls Update on every enabled MonoBehaviour,
-// OnRenderImage on those of every enabled camera, then OnGUI once for each queued input and once
-// for Repaint, and keeps a record of what was drawn and which controls were shown.
+// OnRenderImage on those of every enabled camera (the last one's destination is the screen), then
+// OnGUI once for each queued input and once for Repaint, and keeps a record of what was drawn and
+// which controls were shown.
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    /// <summary>One draw: Target is null for the screen (GUI), else the render texture drawn into; Pass is null outside OnGUI.</summary>
+    /// <summary>One draw: Target is null for the screen, else the render texture drawn into; Pass is null outside OnGUI.</summary>
     public sealed class DrawCall
     {
         public Texture Texture;
@@ -108,10 +109,14 @@ namespace UnityEngine
 
             foreach (Camera camera in GameObject.All.Select(o => o.GetComponent<Camera>()).Where(c => c != null && c.isActiveAndEnabled).ToArray())
             {
-                foreach (MonoBehaviour effect in Behaviours(new[] { camera.gameObject }))
+                // Image effects are chained: each renders into the next one's source, the last onto the screen.
+                MonoBehaviour[] effects = Behaviours(new[] { camera.gameObject }).Where(b => Object.FindMessage(b, "OnRenderImage") != null).ToArray();
+                var source = new RenderTexture(Screen.width, Screen.height);
+                for (int i = 0; i < effects.Length; i++)
                 {
-                    var source = new RenderTexture(Screen.width, Screen.height);
-                    Object.SendMessage(effect, "OnRenderImage", source, new RenderTexture(Screen.width, Screen.height));
+                    RenderTexture destination = i == effects.Length - 1 ? null : new RenderTexture(Screen.width, Screen.height);
+                    Object.SendMessage(effects[i], "OnRenderImage", source, destination);
+                    source = destination;
                 }
             }
 

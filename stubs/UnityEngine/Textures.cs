@@ -1,5 +1,6 @@
 // Stand-in for Unity's textures and low-level drawing, with no GPU: a Texture2D keeps its pixels,
-// and every Blit or DrawTexture is written to the stand-in PlayerLoop's draw record.
+// and every Blit or DrawTexture is written to the stand-in PlayerLoop's draw record; a null render
+// texture is the screen.
 using System;
 
 namespace UnityEngine
@@ -60,8 +61,13 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) =>
-            PlayerLoop.Record(source, new Rect(0, 0, dest.width, dest.height), new Rect(0, 0, 1, 1), Color.white, dest);
+        /// <summary>Copies into dest, or onto the screen when dest is null, and makes dest the active target.</summary>
+        public static void Blit(Texture source, RenderTexture dest)
+        {
+            RenderTexture.active = dest;
+            Rect rect = dest == null ? new Rect(0, 0, Screen.width, Screen.height) : new Rect(0, 0, dest.width, dest.height);
+            PlayerLoop.Record(source, rect, new Rect(0, 0, 1, 1), Color.white, dest);
+        }
 
         public static void DrawTexture(Rect screenRect, Texture texture, Rect sourceRect, int leftBorder, int rightBorder, int topBorder, int bottomBorder) =>
             PlayerLoop.Record(texture, screenRect, sourceRect, Color.white, RenderTexture.active);
@@ -74,7 +80,7 @@ namespace UnityEngine
         {
         }
 
-        public static void LoadPixelMatrix()
+        public static void LoadPixelMatrix(float left, float right, float bottom, float top)
         {
         }
 
