@@ -53,7 +53,7 @@ namespace Everbloom.Tests
 
         [Theory]
         [InlineData("F8", "F8", "F9")]
-        [InlineData("F9", "LeftControl + F9", "F10")]
+        [InlineData("F9", "F9 + LeftControl", "F10")]
         public void Load_MovesAToggleKeyThatClashesWithTheMenuKey(string menu, string toggle, string moved)
         {
             Start("General/MenuKey=" + menu, "General/ToggleKey=" + toggle);
@@ -85,13 +85,14 @@ namespace Everbloom.Tests
         [Fact]
         public void ToggleKey_HonoursItsModifiers()
         {
-            Start("General/ToggleKey=LeftControl + F7");
+            Start("General/ToggleKey=F7 + LeftControl");
 
             Press(KeyCode.F7);
+            Press(KeyCode.LeftShift, KeyCode.LeftControl, KeyCode.F7);
             Assert.DoesNotContain("Eternal Frost", Log);
 
             Press(KeyCode.LeftControl, KeyCode.F7);
-            Assert.Contains("Eternal Frost enabled (LeftControl + F7).", Log);
+            Assert.Contains("Eternal Frost enabled (F7 + LeftControl).", Log);
         }
 
         [Fact]
@@ -123,8 +124,8 @@ namespace Everbloom.Tests
             Assert.Contains("НАЖМИ КЛАВИШУ…", Texts);
             Press(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.LeftAlt, KeyCode.LeftApple, KeyCode.F7);
 
-            Assert.Equal("LeftControl + LeftShift + LeftAlt + LeftApple + F7", Saved("General", "MenuKey"));
-            Assert.Contains("LeftControl + LeftShift + LeftAlt + LeftApple + F7   /   F9", Texts);
+            Assert.Equal("F7 + LeftShift + LeftControl + LeftAlt + LeftApple", Saved("General", "MenuKey"));
+            Assert.Contains("F7 + LeftShift + LeftControl + LeftAlt + LeftApple   /   F9", Texts);
             Press(KeyCode.F8);
             Assert.NotNull(Window);
         }

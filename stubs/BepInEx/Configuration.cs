@@ -1,18 +1,21 @@
 // Stand-in for BepInEx 5's configuration: a ConfigFile of [Section] blocks holding
-// "key = value" lines in invariant culture, read back at the next start, with entries clamped to
-// their acceptable values; keyboard shortcuts pressed through UnityEngine.Input.
+// "key = value" lines in invariant culture, read back at the next start (a value that can't be read
+// is warned of and left at its default), with entries clamped to their acceptable values; keyboard
+// shortcuts pressed through UnityEngine.Input.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using BepInEx.Logging;
 using UnityEngine;
 
 namespace BepInEx.Configuration
 {
     public class ConfigFile
     {
+        private static readonly ManualLogSource Log = new ManualLogSource("BepInEx");
         private readonly Dictionary<string, string> _saved = new Dictionary<string, string>();
         private readonly List<ConfigEntryBase> _entries = new List<ConfigEntryBase>();
 
@@ -44,7 +47,18 @@ namespace BepInEx.Configuration
 
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, ConfigDescription configDescription = null)
         {
-            T value = _saved.TryGetValue(section + "\n" + key, out string text) ? (T)ConfigEntryBase.Parse(text, typeof(T)) : defaultValue;
+            T value = defaultValue;
+            if (_saved.TryGetValue(section + "\n" + key, out string text))
+            {
+                try
+                {
+                    value = (T)ConfigEntryBase.Parse(text, typeof(T));
+                }
+                catch (Exception e)
+                {
+                    Log.LogWarning($"Config value {section}.{key} = {text} can't be read ({e.Message}); the default is kept.");
+                }
+            }
             var entry = new ConfigEntry<T>(this, section, key, value, configDescription ?? new ConfigDescription(""));
             _entries.Add(entry);
             return entry;
@@ -153,7 +167,7 @@ namespace BepInEx.Configuration
             MinValue.CompareTo(value) > 0 ? MinValue : MaxValue.CompareTo(value) < 0 ? MaxValue : value;
     }
 
-    /// <summary>A main key with modifier keys, written as "LeftControl + F7".</summary>
+    /// <summary>A main key with modifier keys, written as "F7 + LeftControl": the main key first, then the other modifiers in KeyCode order.</summary>
     public struct KeyboardShortcut
     {
         private readonly KeyCode[] _modifiers;
@@ -161,7 +175,7 @@ namespace BepInEx.Configuration
         public KeyboardShortcut(KeyCode mainKey, params KeyCode[] modifiers)
         {
             MainKey = mainKey;
-            _modifiers = modifiers;
+            _modifiers = modifiers.Distinct().Where(k => k != mainKey).OrderBy(k => (int)k).ToArray();
         }
 
         public KeyCode MainKey { get; }
@@ -169,16 +183,18 @@ namespace BepInEx.Configuration
         // A default-constructed shortcut has no modifier array.
         private KeyCode[] Modifiers => _modifiers ?? new KeyCode[0];
 
-        /// <summary>True in the frame the main key went down while every modifier is held.</summary>
-        public bool IsDown() => Input.GetKeyDown(MainKey) && Modifiers.All(Input.GetKey);
+        private KeyCode[] Keys => new[] { MainKey }.Concat(Modifiers).ToArray();
 
-        public override string ToString() =>
-            string.Join(" + ", Modifiers.Concat(new[] { MainKey }).Select(k => k.ToString()));
+        /// <summary>True in the frame the main key went down while every modifier, and no other key, is held.</summary>
+        public bool IsDown() =>
+            Input.GetKeyDown(MainKey) && Modifiers.All(Input.GetKey) && !((KeyCode[])Enum.GetValues(typeof(KeyCode))).Except(Keys).Any(Input.GetKey);
+
+        public override string ToString() => string.Join(" + ", Keys.Select(k => k.ToString()));
 
         public static KeyboardShortcut Deserialize(string text)
         {
             KeyCode[] keys = text.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k.Trim())).ToArray();
-            return new KeyboardShortcut(keys[keys.Length - 1], keys.Take(keys.Length - 1).ToArray());
+            return new KeyboardShortcut(keys[0], keys.Skip(1).ToArray());
         }
     }
 }
