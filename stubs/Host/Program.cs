@@ -11,7 +11,7 @@ using UnityEngine;
 
 internal static class Program
 {
-    private const string Usage = "commands: frames [N] | press KEY[+KEY…] | click TEXT [N] | slide N VALUE | hero X Y | screen W H | show | quit";
+    private const string Usage = "commands: frames [N] | press KEY[+KEY…] | click TEXT [N] | slide N VALUE | hero X Y [Z] | drag DX DY | screen W H | show | quit";
 
     private static void Main(string[] args)
     {
@@ -35,38 +35,49 @@ internal static class Program
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) continue;
             string rest = line.Trim().Substring(words[0].Length).Trim();
-            switch (words[0])
+            try
             {
-                case "frames":
-                    PlayerLoop.RunFrames(words.Length > 1 ? int.Parse(words[1]) : 1);
-                    break;
-                case "press":
-                    PlayerLoop.Press(rest.Split('+').Select(k => Enum.Parse<KeyCode>(k.Trim(), true)).ToArray());
-                    break;
-                case "click":
-                    int last = rest.LastIndexOf(' ');
-                    if (last > 0 && int.TryParse(rest.Substring(last + 1), out int nth)) PlayerLoop.Click(rest.Substring(0, last).Trim(), nth);
-                    else PlayerLoop.Click(rest);
-                    break;
-                case "slide":
-                    PlayerLoop.Slide(int.Parse(words[1]), Number(words[2]));
-                    break;
-                case "hero":
-                    hero.transform.position = new Vector3(Number(words[1]), Number(words[2]), 0f);
-                    break;
-                case "screen":
-                    Screen.width = int.Parse(words[1]);
-                    Screen.height = int.Parse(words[2]);
-                    break;
-                case "show":
-                    Show();
-                    break;
-                case "quit":
-                    PlayerLoop.Shutdown();
-                    return;
-                default:
-                    Console.WriteLine(Usage);
-                    break;
+                switch (words[0])
+                {
+                    case "frames":
+                        PlayerLoop.RunFrames(words.Length > 1 ? int.Parse(words[1]) : 1);
+                        break;
+                    case "press":
+                        PlayerLoop.Press(rest.Split('+').Select(k => Enum.Parse<KeyCode>(k.Trim(), true)).ToArray());
+                        break;
+                    case "click":
+                        int last = rest.LastIndexOf(' ');
+                        if (last > 0 && int.TryParse(rest.Substring(last + 1), out int nth)) PlayerLoop.Click(rest.Substring(0, last).Trim(), nth);
+                        else PlayerLoop.Click(rest);
+                        break;
+                    case "slide":
+                        PlayerLoop.Slide(int.Parse(words[1]), Number(words[2]));
+                        break;
+                    case "hero":
+                        hero.transform.position = new Vector3(Number(words[1]), Number(words[2]), words.Length > 3 ? Number(words[3]) : 0f);
+                        break;
+                    case "drag":
+                        PlayerLoop.Drag(Number(words[1]), Number(words[2]));
+                        break;
+                    case "screen":
+                        Screen.width = int.Parse(words[1]);
+                        Screen.height = int.Parse(words[2]);
+                        break;
+                    case "show":
+                        Show();
+                        break;
+                    case "quit":
+                        PlayerLoop.Shutdown();
+                        return;
+                    default:
+                        Console.WriteLine(Usage);
+                        break;
+                }
+            }
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is OverflowException)
+            {
+                // A bad argument loses nothing: the session goes on and still saves at the end.
+                Console.WriteLine($"{e.Message}\n{Usage}");
             }
         }
         PlayerLoop.Shutdown();

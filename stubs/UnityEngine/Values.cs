@@ -57,7 +57,7 @@ namespace UnityEngine
         public float height { get; set; }
         public Vector2 center => new Vector2(x + width * 0.5f, y + height * 0.5f);
 
-        public override string ToString() => $"(x:{x:0.##}, y:{y:0.##}, width:{width:0.##}, height:{height:0.##})";
+        public override string ToString() => FormattableString.Invariant($"(x:{x:0.##}, y:{y:0.##}, width:{width:0.##}, height:{height:0.##})");
     }
 
     public class RectOffset
@@ -100,7 +100,7 @@ namespace UnityEngine
 
         private static byte ToByte(float value) => (byte)Mathf.RoundToInt(Mathf.Clamp01(value) * 255f);
 
-        public override string ToString() => $"RGBA({r:0.###}, {g:0.###}, {b:0.###}, {a:0.###})";
+        public override string ToString() => FormattableString.Invariant($"RGBA({r:0.###}, {g:0.###}, {b:0.###}, {a:0.###})");
     }
 
     public struct Color32
