@@ -1752,6 +1752,8 @@ namespace Everbloom
             if (GUILayout.Button("×", _smallButtonStyle, GUILayout.Width(28f), GUILayout.Height(24f)))
             {
                 _menuOpen = false;
+                _waitingForMenuKey = false;
+                _waitingForToggleKey = false;
                 Config.Save();
             }
             GUILayout.EndHorizontal();

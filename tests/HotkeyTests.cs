@@ -152,7 +152,7 @@ namespace Everbloom.Tests
         }
 
         [Fact]
-        public void Rebinding_IgnoresALoneModifierAndEscapeCancels()
+        public void Rebinding_IgnoresALoneModifierAndEscapeOrClosingCancels()
         {
             Start();
             Press(KeyCode.F8);
@@ -167,6 +167,12 @@ namespace Everbloom.Tests
             Assert.Equal("F9", Saved("General", "ToggleKey"));
             Press(KeyCode.F9);
             Assert.Contains("Eternal Frost enabled (F9).", Log);
+
+            Click("F9");
+            Click("×");
+            Press(KeyCode.F8);
+            Assert.NotNull(Window);
+            Assert.Equal("F8", Saved("General", "MenuKey"));
         }
     }
 }
