@@ -627,37 +627,27 @@ namespace Everbloom
             // Counts are compared every frame. Any change rebuilds the whole array with fresh
             // random particles, so existing positions are not kept. The clamp inside each Rebuild
             // matches the entry's acceptable range, so the length settles at the requested value.
-            int requested = _snowflakeCount.Value;
-
-            if (_snow.Length != requested)
+            if (_snow.Length != _snowflakeCount.Value)
             {
                 RebuildSnow();
             }
 
-            int requestedSand = _sandParticleCount.Value;
-
-            if (_sand.Length != requestedSand)
+            if (_sand.Length != _sandParticleCount.Value)
             {
                 RebuildSand();
             }
 
-            int requestedBubbles = _underwaterBubbleCount.Value;
-
-            if (_bubbles.Length != requestedBubbles)
+            if (_bubbles.Length != _underwaterBubbleCount.Value)
             {
                 RebuildBubbles();
             }
 
-            int requestedSakuraPetals = _sakuraPetalCount.Value;
-
-            if (_sakuraPetals.Length != requestedSakuraPetals)
+            if (_sakuraPetals.Length != _sakuraPetalCount.Value)
             {
                 RebuildSakuraPetals();
             }
 
-            int requestedSakuraFireflies = _sakuraFireflyCount.Value;
-
-            if (_sakuraFireflies.Length != requestedSakuraFireflies)
+            if (_sakuraFireflies.Length != _sakuraFireflyCount.Value)
             {
                 RebuildSakuraFireflies();
             }
