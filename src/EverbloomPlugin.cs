@@ -167,7 +167,7 @@ namespace Everbloom
         private Camera _distortionCamera;
         private ScreenSpaceOpticalDistortion _opticalDistortionRenderer;
         private bool _ownsOpticalDistortionRenderer;
-        private float _nextDistortionCameraLookupTime;
+        private float _nextMainCameraLookupTime;
 
         private void Awake()
         {
@@ -654,10 +654,10 @@ namespace Everbloom
 
             // Camera.main is queried at most every 0.5 seconds of unscaled time, or at once when
             // the cached camera is missing or inactive.
-            if (_mainCamera == null || !_mainCamera.isActiveAndEnabled || Time.unscaledTime >= _nextDistortionCameraLookupTime)
+            if (_mainCamera == null || !_mainCamera.isActiveAndEnabled || Time.unscaledTime >= _nextMainCameraLookupTime)
             {
                 _mainCamera = Camera.main;
-                _nextDistortionCameraLookupTime = Time.unscaledTime + 0.5f;
+                _nextMainCameraLookupTime = Time.unscaledTime + 0.5f;
             }
 
             // This runs before the disabled check below, so turning the effects off also disables
@@ -2782,7 +2782,7 @@ namespace Everbloom
             _builtUnderwaterVignetteRadius = innerRadius;
         }
 
-        private void CreateUnderwaterTextures()
+        private void CreateBubbleTextures()
         {
             _bubbleTexture = new Texture2D(24, 24, TextureFormat.RGBA32, false)
             {
@@ -3047,12 +3047,12 @@ namespace Everbloom
                     float distance = Mathf.Sqrt(dx * dx + dy * dy);
                     float normalized = Mathf.Clamp01(distance);
                     float smooth = normalized * normalized * (3f - 2f * normalized);
-                    Color center = Color.Lerp(new Color(1f, 0.98f, 0.82f), new Color(1f, 0.34f, 0.07f), smooth);
+                    Color color = Color.Lerp(new Color(1f, 0.98f, 0.82f), new Color(1f, 0.34f, 0.07f), smooth);
                     // Alpha (1 − d)^2.25 falls off quickly. The colour shifts from pale yellow at
                     // the centre to orange at the rim, where alpha is already near zero.
                     float alpha = Mathf.Pow(Mathf.Clamp01(1f - distance), 2.25f);
-                    center.a = alpha;
-                    _warmGlow.SetPixel(x, y, center);
+                    color.a = alpha;
+                    _warmGlow.SetPixel(x, y, color);
                 }
             }
 
@@ -3088,7 +3088,7 @@ namespace Everbloom
             // ensures.
             CreateVignetteTexture();
             CreateUnderwaterVignetteTexture();
-            CreateUnderwaterTextures();
+            CreateBubbleTextures();
             CreateSakuraTextures();
             CreateHeatHazeTexture();
         }
