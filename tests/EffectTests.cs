@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Everbloom.Tests
 {
-    /// <summary>J9, J10, J12 and J13 effects, J14 player tracking, J15 gating and J16 shutdown.</summary>
+    /// <summary>The Winter, Summer, Underwater and Japan effects, player tracking, the switches' gating and shutdown.</summary>
     public sealed class EffectTests : PluginTest
     {
         private static void AssertCentredAt(float x, float y, DrawCall draw)

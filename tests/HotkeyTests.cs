@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Everbloom.Tests
 {
-    /// <summary>J1 load, J2 toggle key, J3 menu key and J8 rebinding, with the key rules.</summary>
+    /// <summary>Loading, the toggle key, the menu key and rebinding, with the key rules.</summary>
     public sealed class HotkeyTests : PluginTest
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Everbloom.Tests
 {
-    /// <summary>J11: ScreenSpaceOpticalDistortion on the main camera, as the plugin runs it.</summary>
+    /// <summary>ScreenSpaceOpticalDistortion on the main camera, as the plugin runs it.</summary>
     public sealed class OpticalDistortionTests : PluginTest
     {
         /// <summary>The strips drawn outside OnGUI from the copy made at the processing scale (0.4 of 1920x1080).</summary>

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Everbloom.Tests
 {
-    /// <summary>J4 settings window, J5 setting cards, J6 vignette colour and J7 master and close buttons.</summary>
+    /// <summary>The settings window, its setting cards, the vignette colour and the master and close buttons.</summary>
     public sealed class SettingsWindowTests : PluginTest
     {
         /// <summary>Section numbers in the order the window shows them; a section's title follows its number.</summary>
